@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace AMAnalytics
+{
+	/// <summary>
+	/// Handler with no arguments and no return value.
+	/// </summary>
+	public delegate void EmptyEventHandler();
+}
