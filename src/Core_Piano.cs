@@ -179,11 +179,11 @@ public class Core_Piano : Core
       AccordStore.Add("E", new accordList(new System.Int32[]{16,20,23}));
       AccordStore.Add("E minor", new accordList(new System.Int32[]{16,19,23}));
 
-      AccordStore.Add("F", new accordList(new System.Int32[]{0,4,7}));
-      AccordStore.Add("F minor", new accordList(new System.Int32[]{0,3,7}));
+      AccordStore.Add("F", new accordList(new System.Int32[]{5,9,12}));
+      AccordStore.Add("F minor", new accordList(new System.Int32[]{5,8,12}));
 
-      AccordStore.Add("G", new accordList(new System.Int32[]{2,5,9}));
-      AccordStore.Add("G minor", new accordList(new System.Int32[]{2,6,9}));
+      AccordStore.Add("G", new accordList(new System.Int32[]{7,11,14}));
+      AccordStore.Add("G minor", new accordList(new System.Int32[]{7,10,14}));
     }
 
 

@@ -152,7 +152,6 @@ public class PerformanceRecorder : Core {
 		string rec_name="performance_record_"+rec_number;
 		PlayerPrefs.SetInt("rec_number", rec_number+=1);
 		string path = _forRec.path;
-		path = "/sdcard/SmartVoiceLooper";
 		SavWav.Save(path, rec_name, recordClip);
 		
 		recordClip = null;
