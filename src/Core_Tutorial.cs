@@ -46,6 +46,8 @@ public class Core_Tutorial : Core {
         switch (GetFunc(obj)) {
             case "background":
                 {
+                    // Back gets its default action again unless the closed page hands it on.
+                    SetEscapeMessege(string.Empty);
                     // Each branch undoes its own Show call and stores a "false" flag so that page
                     // is not offered again while PlayerPrefs keeps it.
                     switch (CurrentTutorial) {
