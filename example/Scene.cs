@@ -81,7 +81,7 @@ public class Scene {
         core.PrefabItemMidi = Prefab("PrefabItemMidi", typeof(UIButton), typeof(UISprite), typeof(BoxCollider), typeof(UIDragScrollView));
         Make("Label", core.PrefabItemMidi, typeof(UILabel));
         Make("path", core.PrefabItemMidi, typeof(UILabel));
-        core._Slider = Make("_Slider", piano, typeof(UISlider));
+        core._Slider = Make("_Slider", piano, typeof(UISlider), typeof(UISprite));
         core._SliderThumb = Make("_SliderThumb", core._Slider, typeof(UISprite), typeof(BoxCollider));
         return piano;
     }

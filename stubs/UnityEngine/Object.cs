@@ -171,7 +171,6 @@ namespace UnityEngine {
                 if (mParent != null) { mParent.children.Remove(this); }
                 mParent = value;
                 if (value != null) { value.children.Add(this); }
-                if (Engine.started && gameObject.activeInHierarchy) { Engine.AwakeAll(gameObject); }
             }
         }
 
