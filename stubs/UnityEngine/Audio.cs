@@ -2,7 +2,6 @@
 // OnAudioFilterRead, and the microphone (a device: a plain stand-in that records silence).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 
 namespace UnityEngine {
