@@ -14,7 +14,7 @@ namespace UnityEngine {
         internal static List<Object> destroys = new List<Object>();
         internal static bool started;
         static float fixedTime;
-        static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         // Set by Application.Quit: the host's loop ends.
         public static bool quitting;
@@ -100,14 +100,13 @@ namespace UnityEngine {
 
         // The method of that name declared on the most derived type, of any access.
         internal static MethodInfo Method(Type type, string name) {
-            string key = type.FullName + ":" + name;
             MethodInfo m;
-            if (!methods.TryGetValue(key, out m)) {
+            if (!methods.TryGetValue((type, name), out m)) {
                 for (Type t = type; t != null && m == null; t = t.BaseType) {
                     m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                         .FirstOrDefault(x => x.Name == name);
                 }
-                methods[key] = m;
+                methods[(type, name)] = m;
             }
             return m;
         }
@@ -147,6 +146,8 @@ namespace UnityEngine {
                         Kill(go);
                     }
                 }
+                objects.RemoveAll(go => go.destroyed);
+                components.RemoveAll(c => c.destroyed);
             }
         }
 
@@ -157,8 +158,6 @@ namespace UnityEngine {
                 c.destroyed = true;
             }
             go.destroyed = true;
-            objects.Remove(go);
-            components.RemoveAll(c => c.gameObject == go);
         }
 
         // Instantiate: a new object tree with a new instance of each component, the fields Unity keeps
