@@ -146,15 +146,16 @@ public class JobTests : Piano {
     public void RecordingSavesTheMixAndListsIt() {
         Start();
         float from = Time.time;
-        Do("click Recorder/RecButton", "click Tutorial/background", "press " + Key0, "wait 1");
+        Do("click Recorder/RecButton", "wait 1");
         float seconds = Time.time - from;
+        // The record page is still open: the raised button takes the click, and the page's throw is only logged.
         Do("click Recorder/RecButton");
         string file = Path.Combine(Application.persistentDataPath, "performance_record_1.wav");
         long samples = (new FileInfo(file).Length - 44) / 2;
         Assert.InRange(samples, (seconds - 0.03f) * 44100, (seconds + 0.03f) * 44100);
         Assert.Equal(file.Replace(".wav", ""), Text("Recorder/PathWidget/PrefabPathVisual(Clone)/Label"));
         Assert.Equal("Record 1", Text("Piano/ScrollView/Grid/playlist 0/Label"));
-        Do("click Recorder/RecButton", "click Recorder/MicRecButton");
+        Do("click Tutorial/background", "click Recorder/RecButton", "click Recorder/MicRecButton");
         Assert.True(File.Exists(file.Replace("_1", "_2")));
         Assert.Equal(UIButtonColor.State.Normal, State("Recorder/RecButton"));
         Assert.Equal(UIButtonColor.State.Pressed, State("Recorder/MicRecButton"));

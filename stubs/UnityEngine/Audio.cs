@@ -97,7 +97,11 @@ namespace UnityEngine {
             }
             foreach (MonoBehaviour b in live.OfType<MonoBehaviour>()) {
                 System.Reflection.MethodInfo m = Engine.Method(b.GetType(), "OnAudioFilterRead");
-                if (m != null) { m.Invoke(b, new object[] { data, 2 }); }
+                try {
+                    if (m != null) { m.Invoke(b, new object[] { data, 2 }); }
+                } catch (System.Reflection.TargetInvocationException e) {
+                    Engine.LogException(e.InnerException);
+                }
             }
         }
 

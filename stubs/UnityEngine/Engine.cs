@@ -111,16 +111,20 @@ namespace UnityEngine {
             return m;
         }
 
+        // A script's exception ends only that call: it is logged and the caller goes on.
         internal static bool Call(Component c, string name, object value) {
             MethodInfo m = Method(c.GetType(), name);
             if (m == null) { return false; }
             try {
                 m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
             } catch (TargetInvocationException e) {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                LogException(e.InnerException);
             }
             return true;
         }
+
+        // As the console shows it: the exception's type, message and where it was thrown.
+        internal static void LogException(Exception e) { Console.Error.WriteLine(e); }
 
         internal static Coroutine Run(MonoBehaviour owner, IEnumerator routine, string methodName) {
             Coroutine c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
@@ -129,8 +133,15 @@ namespace UnityEngine {
             return c;
         }
 
+        // A coroutine that throws stops.
         static void Step(Coroutine c) {
-            if (!c.routine.MoveNext()) { c.stopped = true; return; }
+            try {
+                if (!c.routine.MoveNext()) { c.stopped = true; return; }
+            } catch (Exception e) {
+                LogException(e);
+                c.stopped = true;
+                return;
+            }
             WaitForSeconds wait = c.routine.Current as WaitForSeconds;
             c.resumeAt = wait != null ? Time.time + wait.seconds : Time.time + Time.deltaTime / 2;
         }
