@@ -97,11 +97,7 @@ namespace UnityEngine {
             }
             foreach (MonoBehaviour b in live.OfType<MonoBehaviour>()) {
                 System.Reflection.MethodInfo m = Engine.Method(b.GetType(), "OnAudioFilterRead");
-                try {
-                    if (m != null) { m.Invoke(b, new object[] { data, 2 }); }
-                } catch (System.Reflection.TargetInvocationException e) {
-                    Engine.LogException(e.InnerException);
-                }
+                if (m != null) { Engine.Invoke(b, m, new object[] { data, 2 }); }
             }
         }
 

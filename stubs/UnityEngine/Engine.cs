@@ -111,16 +111,20 @@ namespace UnityEngine {
             return m;
         }
 
-        // A script's exception ends only that call: it is logged and the caller goes on.
         internal static bool Call(Component c, string name, object value) {
             MethodInfo m = Method(c.GetType(), name);
             if (m == null) { return false; }
+            Invoke(c, m, m.GetParameters().Length == 0 ? null : new[] { value });
+            return true;
+        }
+
+        // A script's exception ends only that call: it is logged and the caller goes on.
+        internal static void Invoke(Component c, MethodInfo m, object[] args) {
             try {
-                m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
+                m.Invoke(c, args);
             } catch (TargetInvocationException e) {
                 LogException(e.InnerException);
             }
-            return true;
         }
 
         // As the console shows it: the exception's type, message and where it was thrown.
