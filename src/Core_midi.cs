@@ -157,8 +157,8 @@ public class Core_midi : Core {
 
         for (i = 0; i < words.Length; i++) {
             // For each note-on, the first later line with the same note number ends it. That is
-            // either an Off line or an On line with velocity 0.
-            if (Regex.IsMatch(words[i], pattern_onnote))
+            // either an Off line or an On line with velocity 0, which starts no note itself.
+            if (Regex.IsMatch(words[i], pattern_onnote) && Regex.Match(words[i], pattern_vel).ToString() != "0")
                 for (j = i + 1; j < words.Length; j++)
                     if (Regex.IsMatch(words[j], pattern_offnote) && Regex.Match(words[i], pattern_id).ToString() == Regex.Match(words[j], pattern_id).ToString() ||
                         Regex.IsMatch(words[j], pattern_onnote) && Regex.Match(words[i], pattern_id).ToString() == Regex.Match(words[j], pattern_id).ToString() && Regex.Match(words[j], pattern_vel).ToString() == "0") {

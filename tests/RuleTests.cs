@@ -14,9 +14,11 @@ public class RuleTests : Piano {
             "48 On ch=1 n=24 v=0\n" +
             "10 On ch=1 n=60 v=60\n" +
             "192 Off ch=2 n=90 v=0\n" +
-            "20 On ch=1 n=62 v=50\n");
+            "20 On ch=1 n=62 v=50\n" +
+            "240 Off ch=1 n=24 v=0\n");
         Go("Piano").GetComponent<Core_midi>().parse_midi("_pairs");
-        // 96 clocks a beat at 60 bpm: one clock is 1/96 s. n=60 and n=62 are never ended.
+        // 96 clocks a beat at 60 bpm: one clock is 1/96 s. n=60 and n=62 are never ended; an On with
+        // v=0 only ends a note.
         Assert.Equal(new[] { 0, 42 }, MidiGlobals.midi_list.Select(n => n.note));
         Assert.Equal(0.5f, MidiGlobals.midi_list[0].duration, 4);
         Assert.Equal(1f, MidiGlobals.midi_list[1].start_time, 4);
