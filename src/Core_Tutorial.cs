@@ -87,7 +87,9 @@ public class Core_Tutorial : Core {
                             break;
                         case "Traning":
                             {
-                                HidePartOfTutorial(TraningStart);
+                                // The training board was raised with this page, so its depths are
+                                // restored with it before the maps are cleared.
+                                HidePartOfTutorial(TraningStart.Concat(TrainingBoard).ToArray());
                                 IlluminateKey.GetComponent<UIButton>().state = UIButtonColor.State.Normal;
                                 SetActiveToAllObjects(TraningStartBoard,false);
                                 DeAssociate(InitTraining);
@@ -297,9 +299,6 @@ public class Core_Tutorial : Core {
 
     private void Awake() {
         base.Awake();
-        // All saved progress is wiped on every load, so every tutorial step is offered again each
-        // session.
-        PlayerPrefs.DeleteAll();
         if (background != null) {
             Associate(background,"background");
         }

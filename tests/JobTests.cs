@@ -187,6 +187,10 @@ public class JobTests : Piano {
         Assert.False(Go("Tutorial/background").activeSelf);
         Assert.Equal(0, Get<UIWidget>("Piano/DisplayOctave").depth);
         Assert.Equal("false", PlayerPrefs.GetString("isNeedFirst", null));
+        // The next load remembers it.
+        s = new Scene();
+        s.Start();
+        Assert.False(Go("Tutorial/background").activeSelf);
         Do("click Recorder/MicRecButton");
         Assert.True(Go("Tutorial/MicRecStartBoard").activeSelf);
         Do("click Tutorial/background", "click Recorder/RecButton");

@@ -157,6 +157,7 @@ public class RuleTests : Piano {
         Do("click Tutorial/background");
         Assert.Equal(3, Get<UIWidget>("Piano/Play").depth);
         Assert.Equal(0, Get<UIWidget>("Piano/ToLearning").depth);
+        Assert.Equal(0, Get<UIWidget>("Piano/_Slider/_SliderThumb").depth);
     }
 
     [Fact]
