@@ -1609,9 +1609,9 @@ public class Core_Piano : Core
                 }
             }
 
-            // After the last note, Play gets the same OnClick a user click sends, and the lesson
-            // state is cleared so the item counts as new next time.
-            if (i >= MidiGlobals.midi_list.Count && !isHandel)
+            // Once the last group has been pressed, Play gets the same OnClick a user click sends,
+            // and the lesson state is cleared so the item counts as new next time.
+            if (i >= MidiGlobals.midi_list.Count && CountOfSelected <= 0 && !isHandel)
             {
                 Play.GetComponent<Core_button>().SendMessage("OnClick", SendMessageOptions.RequireReceiver);
 
@@ -1680,13 +1680,15 @@ public class Core_Piano : Core
                             // Seeking while the slider is held. Example: 102 notes at value 0.5
                             // give i = (int)Lerp(1, 100, 0.5) = 50, and the clock is set to the
                             // start of note 49. The range keeps i - 1 and i in bounds for lists of
-                            // at least 3 notes.
+                            // at least 3 notes. Note 50 is highlighted as a group of one, so the
+                            // song goes on from note 51 once it is pressed.
                             i = (int)Mathf.Lerp(1, MidiGlobals.midi_list.Count - 2, _Slider.GetComponent<UISlider>().value);
                             currenttime = (float)(MidiGlobals.midi_list[i - 1].start_time);
 
-                            CountOfSelected = 0;
+                            CountOfSelected = 1;
                             StoreCurrentSelectedKey.RemoveRange(0, StoreCurrentSelectedKey.Count);
                             SelectKey(MidiGlobals.midi_list[i].note, MidiGlobals.midi_list[i].duration);
+                            i++;
                         }
                     }
                     else

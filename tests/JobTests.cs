@@ -124,6 +124,11 @@ public class JobTests : Piano {
         Do("release Piano/KeysStore/Row1/key4", "wait 0.3");
         Assert.Equal(UIButtonColor.State.Hover, State("Piano/KeysStore/Row1/key3"));
         Assert.True(Get<UISlider>("Piano/_Slider").value > 0f);
+        // Halfway through its 13 notes the slider lights note 6 (d5); once it is pressed, note 7 (c5) follows.
+        Do("press Piano/_Slider/_SliderThumb", "slide Piano/_Slider 0.5", "wait 0.1", "release Piano/_Slider/_SliderThumb");
+        Assert.Equal(UIButtonColor.State.Hover, State("Piano/KeysStore/Row1/key2"));
+        Do("press Piano/KeysStore/Row1/key2", "release Piano/KeysStore/Row1/key2", "wait 1");
+        Assert.Equal(UIButtonColor.State.Hover, State("Piano/KeysStore/Row1/key0"));
     }
 
     [Fact]

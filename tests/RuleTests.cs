@@ -56,9 +56,12 @@ public class RuleTests : Piano {
         Assert.Equal("1", Text("Piano/DisplayOctave"));
         Assert.Equal(UIButtonColor.State.Hover, State("Piano/KeysStore/Row0/key2"));
         Do("press Piano/KeysStore/Row0/key2", "wait 0.6", "press Piano/KeysStore/Row0/key4", "wait 0.3", "press Piano/KeysStore/Row0/key5", "wait 0.3");
+        // The last group waits to be pressed like any other.
+        Assert.Equal(UIButtonColor.State.Hover, State("Piano/KeysStore/Row0/key7"));
+        Assert.Equal(UIButtonColor.State.Pressed, State("Piano/Play"));
+        Do("press Piano/KeysStore/Row0/key7", "wait 0.1");
         Assert.Equal(UIButtonColor.State.Normal, State("Piano/Play"));
         Assert.Empty(MidiGlobals.midi_list);
-        Assert.True(Get<Core_button>("Piano/KeysStore/Row0/key7").isSelected == false);
     }
 
     [Fact]
