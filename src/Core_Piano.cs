@@ -370,6 +370,10 @@ public class Core_Piano : Core
                 if ((CurrentItemStore != CurrentItem) && (CurrentItem != null))
                 {
 
+                    // The end timer of the clip playing now is cancelled before the new file
+                    // loads.
+                    StopCoroutine("_WaitForEnd");
+
                     // The Play and item colliders stay off through the 0.2 s delay and the load,
                     // so neither can be clicked again meanwhile. LoadAudioFile turns them back on.
                     Play.GetComponent<BoxCollider>().enabled = false;
@@ -522,7 +526,7 @@ public class Core_Piano : Core
                         {
                             // The clip is muted while seeking, and the end timer stops because the
                             // remaining time changes with the seek. On release the timer restarts
-                            // with length minus the new position.
+                            // with length minus the new position, if the clip is playing.
                             audio.mute = true;
 
                             StopCoroutine("_WaitForEnd");
@@ -531,7 +535,7 @@ public class Core_Piano : Core
                         {
                             audio.mute = false;
 
-                            if (audio.clip != null)
+                            if (audio.clip != null && isPlaying)
                                 StartCoroutine("_WaitForEnd", (audio.clip.length - audio.time));
                         }
                     }
@@ -653,6 +657,8 @@ public class Core_Piano : Core
                     StartCoroutine(DoLoadAudioFile(0.2f, Path.Combine(_forRec.path, "performance_record_" + obj.transform.FindChild("path").GetComponent<UILabel>().text + ".wav"), obj));
 
                     CurrentItem = obj;
+                    CurrentItemStore = obj;
+                    obj.GetComponent<UIButton>().state = UIButtonColor.State.Pressed;
 
                     break;
                 }
@@ -1029,6 +1035,10 @@ public class Core_Piano : Core
         // keyboard, since the other modes hide the x2 button and work on Keys only.
         if (CurrentFunctional == "player")
         {
+            // Playback is stopped on the way out, so its end timer goes with it.
+            StopCoroutine("_WaitForEnd");
+            isPlaying = false;
+
             if ((x2 != null) && isX2)
             {
                 _OnClick(x2);
@@ -1180,6 +1190,10 @@ public class Core_Piano : Core
                 if (www.error != null)
                 {
                     Debug.Log(www.error);
+                    // Nothing was loaded, so the item is not stored and Play tries it again.
+                    CurrentItemStore = null;
+                    _this.GetComponent<BoxCollider>().enabled = true;
+                    Play.GetComponent<BoxCollider>().enabled = true;
                 }
             }
         }
@@ -1210,8 +1224,8 @@ public class Core_Piano : Core
                 isPlaying = true;
                 Play.GetComponent<UIButton>().state = UIButtonColor.State.Pressed;
 
-                // The colliders are re-enabled only here, after a load that finished without
-                // error.
+                // The colliders are re-enabled here, after a load that finished without error, or
+                // above, once every form of the URL has failed.
                 _this.GetComponent<BoxCollider>().enabled = true;
                 Play.GetComponent<BoxCollider>().enabled = true;
 

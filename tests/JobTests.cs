@@ -105,8 +105,11 @@ public class JobTests : Piano {
         Assert.False(audio.isPlaying);
         Assert.Equal(0f, audio.time);
         Assert.Equal(UIButtonColor.State.Normal, State("Piano/Play"));
-        Do("dclick Piano/ScrollView/Grid/playlist 0", "wait 0.3");
+        Do("click Piano/ToAccord", "click Piano/ToPlayer", "dclick Piano/ScrollView/Grid/playlist 0", "wait 0.3");
         Assert.True(audio.isPlaying);
+        Assert.Equal(UIButtonColor.State.Pressed, State("Piano/ScrollView/Grid/playlist 0"));
+        Do("click Piano/Play", "wait 0.3");
+        Assert.False(audio.isPlaying);
     }
 
     [Fact]

@@ -88,6 +88,26 @@ public class RuleTests : Piano {
         Do("click Piano/ToLearning", "click Tutorial/background", "click Piano/ToPlayer");
         Assert.Equal(1, Go("Piano/ScrollView/Grid").transform.childCount);
         Assert.Equal("Record 2", Text("Piano/ScrollView/Grid/playlist 1/Label"));
+        // A file gone after the list was built: the load fails and Play and the item take clicks again.
+        File.Delete(Path.Combine(Application.persistentDataPath, "performance_record_2.wav"));
+        Do("click Piano/ScrollView/Grid/playlist 1", "click Piano/Play", "wait 0.3");
+        Assert.True(Go("Piano/Play").GetComponent<BoxCollider>().enabled);
+        Assert.True(Go("Piano/ScrollView/Grid/playlist 1").GetComponent<BoxCollider>().enabled);
+    }
+
+    [Fact]
+    public void OnlyThePlayingRecordKeepsAnEndTimer() {
+        Start();
+        Record("RecButton", 0.5f);
+        Record("RecButton", 1.5f);
+        AudioSource audio = Go("Piano").audio;
+        // Record 1's end comes while record 2 plays.
+        Do("click Piano/ScrollView/Grid/playlist 0", "click Piano/Play", "wait 0.3", "click Piano/ScrollView/Grid/playlist 1", "click Piano/Play", "wait 0.6");
+        Assert.Equal("Record2", audio.clip.name);
+        Assert.True(audio.isPlaying);
+        // The thumb held and let go while paused: the time left would run out soon after resuming.
+        Do("click Piano/Play", "press Piano/_Slider/_SliderThumb", "release Piano/_Slider/_SliderThumb", "wait 1", "click Piano/Play", "wait 0.5");
+        Assert.True(audio.isPlaying);
     }
 
     [Fact]
