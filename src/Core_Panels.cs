@@ -191,8 +191,7 @@ public class Core_Panels : Core
 			switch (_ForPanel) 
 			{
 			case "OpenTop":
-				EventDelegate.Remove (tweener.GetComponent<TweenPosition> ().onFinished, delegate() {
-					TopOpened(_ForPanel);});
+				tweener.GetComponent<TweenPosition> ().onFinished.Remove (del);
 				EventDelegate.Add (tweener.GetComponent<TweenPosition> ().onFinished, TopClosed);
 				break;
 			}
@@ -205,8 +204,9 @@ public class Core_Panels : Core
 			{
 			case "OpenTop":
 				EventDelegate.Remove (tweener.GetComponent<TweenPosition> ().onFinished, TopClosed);
-				EventDelegate.Add (tweener.GetComponent<TweenPosition> ().onFinished, delegate() {
+				del = new EventDelegate (delegate() {
 					TopOpened(_ForPanel);});
+				tweener.GetComponent<TweenPosition> ().onFinished.Add (del);
 				break;
 			}
 		}

@@ -42,10 +42,10 @@ public class MicrophoneRecord : MonoBehaviour {
 	
 	/// <summary>
 	/// The recording buffer is sized for MAX_REC_TIME, so it is cut down to the time actually
-	/// elapsed. Example: 44100 Hz × 2.5 s gives 110250 samples.
+	/// elapsed, at most MAX_REC_TIME. Example: 44100 Hz × 2.5 s gives 110250 samples.
 	/// </summary>
 	void TrimClip () {
-		int sampleLength = (int) (_forRec.SampleRate * recordingTime);
+		int sampleLength = (int) (_forRec.SampleRate * Mathf.Min(recordingTime, MAX_REC_TIME));
 		float[] clipSamples = new float[sampleLength];
 		clip.GetData(clipSamples, 0);
 		clip = AudioClip.Create("RecordedSound", clipSamples.Length, 1, _forRec.SampleRate, false, false);
@@ -54,8 +54,7 @@ public class MicrophoneRecord : MonoBehaviour {
 	
 	public void StartRecording () {
 		recording = true;
-		// Non-looping recording stops on its own at 180 seconds. The trim still uses the elapsed
-		// time, which may exceed that.
+		// Non-looping recording stops on its own at 180 seconds, where the trim stops too.
 		clip = Microphone.Start(deviceName, false, MAX_REC_TIME, _forRec.SampleRate);
 		recordingTime = 0;
 	}
