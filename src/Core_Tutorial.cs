@@ -302,17 +302,16 @@ public class Core_Tutorial : Core {
         if (background != null) {
             Associate(background,"background");
         }
-        // The conditional fallback always evaluates to "true", so a missing key counts as "still
-        // needed".
-        if (PlayerPrefs.GetString("isNeedRecStart",default(string) == null ? "true" : "") == "true") {
+        // A missing key counts as "still needed".
+        if (PlayerPrefs.GetString("isNeedRecStart","true") == "true") {
             foreach (var item in InitRecStart) {
                 Associate(item,"InitRec");
             }
         }
-        if (PlayerPrefs.GetString("isNeedTopPanel",default(string) == null ? "true" : "") == "true") {
+        if (PlayerPrefs.GetString("isNeedTopPanel","true") == "true") {
             Associate(InitTopPanel,"InitTopPanel");
         }
-        if (PlayerPrefs.GetString("isNeedTraining",default(string) == null ? "true" : "") == "true") {
+        if (PlayerPrefs.GetString("isNeedTraining","true") == "true") {
             Associate(InitTraining,"InitTraining");
         }
         if (OpenTutorial != null) {
@@ -324,7 +323,7 @@ public class Core_Tutorial : Core {
     /// shown.
     /// </summary>
     private void Start() {
-        if (PlayerPrefs.GetString("isNeedFirst",default(string) == null ? "true" : "") == "true") {
+        if (PlayerPrefs.GetString("isNeedFirst","true") == "true") {
             CurrentTutorial = "First";
             background.SetActive(true);
             ShowPartOfTutorial(First,35);
