@@ -164,26 +164,26 @@ public class Core_Piano : Core
     private void takeAccordStore()
     {
       // Each value is an index into Keys, so it must stay within 0 to 23.
-      AccordStore.Add("A", new accordList(new System.Int32[]{9,13,16}));
-      AccordStore.Add("A minor", new accordList(new System.Int32[]{9,12,16}));
+      AccordStore.Add("A", new accordList(new int[]{9,13,16}));
+      AccordStore.Add("A minor", new accordList(new int[]{9,12,16}));
 
-      AccordStore.Add("B", new accordList(new System.Int32[]{10, 14,17}));
-      AccordStore.Add("B minor", new accordList(new System.Int32[]{10,13,17}));
+      AccordStore.Add("B", new accordList(new int[]{10, 14,17}));
+      AccordStore.Add("B minor", new accordList(new int[]{10,13,17}));
 
-      AccordStore.Add("C", new accordList(new System.Int32[]{12,16,19}));
-      AccordStore.Add("C minor", new accordList(new System.Int32[]{12,15,19}));
+      AccordStore.Add("C", new accordList(new int[]{12,16,19}));
+      AccordStore.Add("C minor", new accordList(new int[]{12,15,19}));
 
-      AccordStore.Add("D", new accordList(new System.Int32[]{14,18,21}));
-      AccordStore.Add("D minor", new accordList(new System.Int32[]{14,17,21}));
+      AccordStore.Add("D", new accordList(new int[]{14,18,21}));
+      AccordStore.Add("D minor", new accordList(new int[]{14,17,21}));
 
-      AccordStore.Add("E", new accordList(new System.Int32[]{16,20,23}));
-      AccordStore.Add("E minor", new accordList(new System.Int32[]{16,19,23}));
+      AccordStore.Add("E", new accordList(new int[]{16,20,23}));
+      AccordStore.Add("E minor", new accordList(new int[]{16,19,23}));
 
-      AccordStore.Add("F", new accordList(new System.Int32[]{5,9,12}));
-      AccordStore.Add("F minor", new accordList(new System.Int32[]{5,8,12}));
+      AccordStore.Add("F", new accordList(new int[]{5,9,12}));
+      AccordStore.Add("F minor", new accordList(new int[]{5,8,12}));
 
-      AccordStore.Add("G", new accordList(new System.Int32[]{7,11,14}));
-      AccordStore.Add("G minor", new accordList(new System.Int32[]{7,10,14}));
+      AccordStore.Add("G", new accordList(new int[]{7,11,14}));
+      AccordStore.Add("G minor", new accordList(new int[]{7,10,14}));
     }
 
 
@@ -255,7 +255,7 @@ public class Core_Piano : Core
 
             case "x2":
                 isX2 = !isX2;
-                obj.GetComponent<UIButton>().state = isX2 == true ? UIButtonColor.State.Pressed : UIButtonColor.State.Normal;
+                obj.GetComponent<UIButton>().state = isX2 ? UIButtonColor.State.Pressed : UIButtonColor.State.Normal;
                 ShowX2(isX2);
 
                 break;
@@ -317,7 +317,7 @@ public class Core_Piano : Core
                     if ((CurrentItemStore != CurrentItem) && (CurrentItem != null))
                     {
                         ResetStage();
-                        base.GetComponent<Core_midi>().parse_midi(CurrentItem.transform.FindChild("path").GetComponent<UILabel>().text);
+                        GetComponent<Core_midi>().parse_midi(CurrentItem.transform.FindChild("path").GetComponent<UILabel>().text);
 
                         CurrentItemStore = CurrentItem;
 
@@ -689,7 +689,7 @@ public class Core_Piano : Core
         // Octaves run from 1 to CountOfOctave and wrap both ways. With 2 octaves, each press
         // alternates between 1 and 2.
         if (_CurrentOct - 1 >= 1)
-            return _CurrentOct = _CurrentOct - 1;
+            return _CurrentOct - 1;
         else
             return CountOfOctave;
     }
@@ -698,14 +698,14 @@ public class Core_Piano : Core
     {
         // Octave buttons are disabled while learning because SelectKey sets the octave from the
         // song.
-        NextOctave.GetComponent<UIButton>().isEnabled = !isLearn ? true : false;
-        PrevOctave.GetComponent<UIButton>().isEnabled = !isLearn ? true : false;
+        NextOctave.GetComponent<UIButton>().isEnabled = !isLearn;
+        PrevOctave.GetComponent<UIButton>().isEnabled = !isLearn;
     }
     // Метод определяющий номер следующей октавы
     private int ToNextOct(int _CurrentOct)
     {
         if (_CurrentOct + 1 <= CountOfOctave)
-            return _CurrentOct = _CurrentOct + 1;
+            return _CurrentOct + 1;
         else
             return 1;
     }
@@ -865,8 +865,8 @@ public class Core_Piano : Core
                 newItem.transform.parent = Grid.transform;
                 newItem.transform.localScale = new Vector3(1, 1, 1);
 
-                newItem.transform.FindChild("Label").GetComponent<UILabel>().text = sortAcc[i].ToString();
-                newItem.transform.FindChild("path").GetComponent<UILabel>().text = sortAcc[i].ToString();
+                newItem.transform.FindChild("Label").GetComponent<UILabel>().text = sortAcc[i];
+                newItem.transform.FindChild("path").GetComponent<UILabel>().text = sortAcc[i];
 
                 newItem.GetComponent<UIDragScrollView>().scrollView = ScrollView.GetComponent<UIScrollView>();
 
@@ -1163,8 +1163,7 @@ public class Core_Piano : Core
     private IEnumerator LoadAudioFile(string path, GameObject _this)
     {
         AudioClip new_clip = null;
-        string type = string.Empty;
-        type = GetPostfixByPath(path);
+        string type = GetPostfixByPath(path);
 
         //обращаемся к папке с записями по path
         WWW www = new WWW("file: //" + path);
@@ -1247,7 +1246,7 @@ public class Core_Piano : Core
         // Presets are numbered 1 to PresetNames.Length and wrap, so 6 goes back to 1. ShowPreset
         // subtracts 1 to index PresetNames, and the number also names the sample folder.
         if (_CurrentPreset < PresetNames.Length)
-            return _CurrentPreset = _CurrentPreset + 1;
+            return _CurrentPreset + 1;
         else
             return 1;
     }
@@ -1568,7 +1567,7 @@ public class Core_Piano : Core
         takeAccordStore();
 
         //from Parsmidi// получаем файлы с расширением.midi
-        base.GetComponent<Core_midi>().GetListOfMidiFile();
+        GetComponent<Core_midi>().GetListOfMidiFile();
 
         SetFunctionality("player");
     }
@@ -1594,7 +1593,7 @@ public class Core_Piano : Core
             // A new group of notes is highlighted only when all of these hold: the clock has
             // reached the next note's start, the slider isn't held, every key of the previous
             // group was pressed, and ToNextNote is set.
-            if ((i < MidiGlobals.midi_list.Count) && ((float)currenttime >= MidiGlobals.midi_list[i].start_time && !isHandel) && (CountOfSelected == 0) && ToNextNote)
+            if ((i < MidiGlobals.midi_list.Count) && (currenttime >= MidiGlobals.midi_list[i].start_time && !isHandel) && (CountOfSelected == 0) && ToNextNote)
             {
                            
                 // Keeps adding notes while their start time has been reached, they fall in the
@@ -1608,7 +1607,7 @@ public class Core_Piano : Core
                     i++;
                     CountOfSelected++;
 
-                } while ((i < MidiGlobals.midi_list.Count - 1) && ((float)currenttime >= MidiGlobals.midi_list[i].start_time && (MidiGlobals.midi_list[i - 1].note / Keys.Length == MidiGlobals.midi_list[i].note / Keys.Length && !StoreCurrentSelectedKey.Contains(MidiGlobals.midi_list[i].note))));
+                } while ((i < MidiGlobals.midi_list.Count - 1) && (currenttime >= MidiGlobals.midi_list[i].start_time && (MidiGlobals.midi_list[i - 1].note / Keys.Length == MidiGlobals.midi_list[i].note / Keys.Length && !StoreCurrentSelectedKey.Contains(MidiGlobals.midi_list[i].note))));
 
                 ToNextNote = false;
             }
@@ -1619,7 +1618,7 @@ public class Core_Piano : Core
             {
                 if (!isHandel)
                 {
-                    currenttime += UnityEngine.Time.fixedDeltaTime;
+                    currenttime += Time.fixedDeltaTime;
                 }
             }
 
@@ -1675,7 +1674,7 @@ public class Core_Piano : Core
                             {
                                 // Progress is the share of notes already highlighted. Example: i =
                                 // 25 of 100 notes gives 0.25.
-                                _Slider.GetComponent<UISlider>().value = (float)i / (float)MidiGlobals.midi_list.Count;
+                                _Slider.GetComponent<UISlider>().value = (float)i / MidiGlobals.midi_list.Count;
                             }
                             else
                             {
@@ -1697,7 +1696,7 @@ public class Core_Piano : Core
                             // at least 3 notes. Note 50 is highlighted as a group of one, so the
                             // song goes on from note 51 once it is pressed.
                             i = (int)Mathf.Lerp(1, MidiGlobals.midi_list.Count - 2, _Slider.GetComponent<UISlider>().value);
-                            currenttime = (float)(MidiGlobals.midi_list[i - 1].start_time);
+                            currenttime = MidiGlobals.midi_list[i - 1].start_time;
 
                             CountOfSelected = 1;
                             StoreCurrentSelectedKey.RemoveRange(0, StoreCurrentSelectedKey.Count);
