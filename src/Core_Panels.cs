@@ -59,7 +59,7 @@ public class Core_Panels : Core
 		case "OpenTop":
 			CloseLeftRight();
 
-			doCloseTop(obj);
+			doToggleTop(obj);
 			break;
 		}
 	}
@@ -93,7 +93,7 @@ public class Core_Panels : Core
 		}
 	}
 
-	private void doCloseLeft(GameObject obj)
+	private void doToggleLeft(GameObject obj)
 	{
 		addDelegate (panelsControl[obj], isOpenLeft, GetFunc(obj));
 		OpenClose (panelsControl[obj], isOpenLeft);
@@ -108,7 +108,7 @@ public class Core_Panels : Core
 		}
 	}
 
-	private void doCloseRight(GameObject obj) 
+	private void doToggleRight(GameObject obj) 
 	{
 		addDelegate (panelsControl[obj], isOpenRight, GetFunc (obj));
 		OpenClose (panelsControl[obj], isOpenRight);
@@ -123,7 +123,7 @@ public class Core_Panels : Core
 		}
 	}
 
-	private void doCloseTop(GameObject obj)
+	private void doToggleTop(GameObject obj)
 	{
 		addDelegate (panelsControl[obj], isOpenTop, GetFunc(obj));
 		OpenClose (panelsControl[obj], isOpenTop);
@@ -141,7 +141,7 @@ public class Core_Panels : Core
 		}
 	}
 
-	private void doCloseBot(GameObject obj) 
+	private void doToggleBot(GameObject obj) 
 	{
 		addDelegate (panelsControl[obj], isOpenBot, GetFunc (obj));
 		OpenClose (panelsControl[obj], isOpenBot);
@@ -160,20 +160,20 @@ public class Core_Panels : Core
 	{
 		// Only the open sides are touched, so calling this with nothing open does nothing.
 		if (OpenedTop != null) {
-			doCloseTop(OpenedTop);
+			doToggleTop(OpenedTop);
 		}
 		if (OpenedBot != null) {
-			doCloseBot(OpenedBot);		
+			doToggleBot(OpenedBot);		
 		}
 	}
 
 	void CloseLeftRight() 
 	{
 		if (OpenedLeft != null) {
-			doCloseLeft(OpenedLeft);
+			doToggleLeft(OpenedLeft);
 		}
 		if (OpenedRight != null) {
-			doCloseRight(OpenedRight);
+			doToggleRight(OpenedRight);
 		}
 	}
 	/// <summary>
@@ -228,12 +228,12 @@ public class Core_Panels : Core
 	{
 		// InvertPanelsControl maps a panel to its control. Looking up a panel that Awake did not
 		// register throws KeyNotFoundException.
-		GameObject p2 = InvertPanelsControl [panel];
-		p2.transform.localPosition = new Vector3 (panel.transform.localPosition.x + panel.GetComponent<UIWidget> ().width / 2 + p2.GetComponent<UIWidget> ().width / 2, p2.transform.localPosition.y, p2.transform.localPosition.z);
+		GameObject control = InvertPanelsControl [panel];
+		control.transform.localPosition = new Vector3 (panel.transform.localPosition.x + panel.GetComponent<UIWidget> ().width / 2 + control.GetComponent<UIWidget> ().width / 2, control.transform.localPosition.y, control.transform.localPosition.z);
 
-		p2.GetComponent<TweenPosition> ().from = p2.transform.localPosition;
-		p2.GetComponent<TweenPosition> ().to.x = p2.transform.localPosition.x + panel.GetComponent<UIWidget> ().width;
-		p2.GetComponent<TweenPosition> ().to.y = p2.transform.localPosition.y;
+		control.GetComponent<TweenPosition> ().from = control.transform.localPosition;
+		control.GetComponent<TweenPosition> ().to.x = control.transform.localPosition.x + panel.GetComponent<UIWidget> ().width;
+		control.GetComponent<TweenPosition> ().to.y = control.transform.localPosition.y;
 
 		panel.GetComponent<TweenPosition> ().from = panel.transform.localPosition;
 		panel.GetComponent<TweenPosition> ().to.x = panel.transform.localPosition.x + panel.GetComponent<UIWidget> ().width;
@@ -242,12 +242,12 @@ public class Core_Panels : Core
 
 	private void StartPanelRight(GameObject panel)
 	{
-		GameObject p2 = InvertPanelsControl [panel];
-		p2.transform.localPosition = new Vector3 (panel.transform.localPosition.x - panel.GetComponent<UIWidget> ().width / 2 - p2.GetComponent<UIWidget> ().width / 2, p2.transform.localPosition.y, p2.transform.localPosition.z);
+		GameObject control = InvertPanelsControl [panel];
+		control.transform.localPosition = new Vector3 (panel.transform.localPosition.x - panel.GetComponent<UIWidget> ().width / 2 - control.GetComponent<UIWidget> ().width / 2, control.transform.localPosition.y, control.transform.localPosition.z);
 
-		p2.GetComponent<TweenPosition> ().from = p2.transform.localPosition;
-		p2.GetComponent<TweenPosition> ().to.x = p2.transform.localPosition.x - panel.GetComponent<UIWidget> ().width;
-		p2.GetComponent<TweenPosition> ().to.y = p2.transform.localPosition.y;
+		control.GetComponent<TweenPosition> ().from = control.transform.localPosition;
+		control.GetComponent<TweenPosition> ().to.x = control.transform.localPosition.x - panel.GetComponent<UIWidget> ().width;
+		control.GetComponent<TweenPosition> ().to.y = control.transform.localPosition.y;
 		
 		panel.GetComponent<TweenPosition> ().from = panel.transform.localPosition;
 		panel.GetComponent<TweenPosition> ().to.x = panel.transform.localPosition.x - panel.GetComponent<UIWidget> ().width;
@@ -255,19 +255,19 @@ public class Core_Panels : Core
 	}
 
 	/// <summary>
-	/// Places the paired control p2 just below the panel and gives both the same travel, so they
-	/// slide as one. For example, with panel y=0, panel height 100 and control height 30, p2 sits
+	/// Places the paired control just below the panel and gives both the same travel, so they
+	/// slide as one. For example, with panel y=0, panel height 100 and control height 30, control sits
 	/// at y=0-50-15=-65 and tweens to -165, while the panel tweens from 0 to -100. The heights use
 	/// integer division, so an odd size loses half a unit.
 	/// </summary>
 	private void StartPanelTop(GameObject panel)
 	{
-		GameObject p2 = InvertPanelsControl [panel];
-		p2.transform.localPosition = new Vector3 (p2.transform.localPosition.x, panel.transform.localPosition.y - panel.GetComponent<UIWidget> ().height / 2 - p2.GetComponent<UIWidget>().height / 2, p2.transform.localPosition.z);
+		GameObject control = InvertPanelsControl [panel];
+		control.transform.localPosition = new Vector3 (control.transform.localPosition.x, panel.transform.localPosition.y - panel.GetComponent<UIWidget> ().height / 2 - control.GetComponent<UIWidget>().height / 2, control.transform.localPosition.z);
 
-		p2.GetComponent<TweenPosition> ().from = p2.transform.localPosition;
-		p2.GetComponent<TweenPosition> ().to.x = p2.transform.localPosition.x;
-		p2.GetComponent<TweenPosition> ().to.y = p2.transform.localPosition.y - panel.GetComponent<UIWidget> ().height;
+		control.GetComponent<TweenPosition> ().from = control.transform.localPosition;
+		control.GetComponent<TweenPosition> ().to.x = control.transform.localPosition.x;
+		control.GetComponent<TweenPosition> ().to.y = control.transform.localPosition.y - panel.GetComponent<UIWidget> ().height;
 		
 		panel.GetComponent<TweenPosition> ().from = panel.transform.localPosition;
 		panel.GetComponent<TweenPosition> ().to.x = panel.transform.localPosition.x;
@@ -276,13 +276,13 @@ public class Core_Panels : Core
 
 	private void StartPanelBot(GameObject panel)
 	{
-		GameObject p2 = InvertPanelsControl [panel];
+		GameObject control = InvertPanelsControl [panel];
 
-		p2.transform.localPosition = new Vector3 (p2.transform.localPosition.x, panel.transform.localPosition.y + panel.GetComponent<UIWidget> ().height / 2 + p2.GetComponent<UIWidget> ().height/2, p2.transform.localPosition.z);
+		control.transform.localPosition = new Vector3 (control.transform.localPosition.x, panel.transform.localPosition.y + panel.GetComponent<UIWidget> ().height / 2 + control.GetComponent<UIWidget> ().height/2, control.transform.localPosition.z);
 
-		p2.GetComponent<TweenPosition> ().from = p2.transform.localPosition;
-		p2.GetComponent<TweenPosition> ().to.x = p2.transform.localPosition.x;
-		p2.GetComponent<TweenPosition> ().to.y = p2.transform.localPosition.y + panel.GetComponent<UIWidget>().height;
+		control.GetComponent<TweenPosition> ().from = control.transform.localPosition;
+		control.GetComponent<TweenPosition> ().to.x = control.transform.localPosition.x;
+		control.GetComponent<TweenPosition> ().to.y = control.transform.localPosition.y + panel.GetComponent<UIWidget>().height;
 		
 		panel.GetComponent<TweenPosition> ().from = panel.transform.localPosition;
 		panel.GetComponent<TweenPosition> ().to.x = panel.transform.localPosition.x;
