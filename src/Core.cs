@@ -18,7 +18,7 @@ public class Core : MonoBehaviour {
     private static List<Core> cores = new List<Core>();
 
     static Core() {
-        Core_button.WasStar += (obj, to) => Send(to, core => core._Start(obj));
+        Core_button.WasStart += (obj, to) => Send(to, core => core._Start(obj));
         Core_button.WasClick += (obj, to) => Send(to, core => core._OnClick(obj));
         Core_button.WasDoubleClick += (obj, to) => Send(to, core => core._OnDoubleClick(obj));
         Core_button.WasPress += (obj, state, to) => Send(to, core => core._OnPress(obj, state));

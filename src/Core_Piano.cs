@@ -66,7 +66,7 @@ public class Core_Piano : Core
     //Текущий итем в выбранном модуле
     private GameObject CurrentItem;
     private GameObject CurrentItemStore;
-    private GameObject isFirst;
+    private GameObject justPressedKey;
        
     //Флаг состояния обучения
     private bool isLearn = false;
@@ -476,14 +476,14 @@ public class Core_Piano : Core
                 {
                     if (ispressed == true)
                     {
-                        isFirst = obj;
+                        justPressedKey = obj;
 
                         PressKey(obj);
                         obj.GetComponent<Core_button>().PlayNote(obj.audio.clip);
                     }
                     else
                     {
-                        isFirst = null;
+                        justPressedKey = null;
                         obj.GetComponent<Core_button>().StopNote();
                         UnPressKey(obj);
                     }
@@ -576,9 +576,9 @@ public class Core_Piano : Core
                     // The first DragOver on the key that was just pressed is ignored once, so the
                     // note started by the press isn't started again. Later drags onto it play
                     // normally.
-                    if (isFirst == obj)
+                    if (justPressedKey == obj)
                     {
-                        isFirst = null;
+                        justPressedKey = null;
 
                         return;
                     }

@@ -19,7 +19,7 @@ public class Core_button : MonoBehaviour {
     /// Every static event is invoked with no null check, so a subscriber must exist before any
     /// button receives input.
     /// </summary>
-    public static event Core.delegate_default WasStar;
+    public static event Core.delegate_default WasStart;
     public static event Core.delegate_default WasClick;
     public static event Core.delegate_default WasDoubleClick;
     public static event Core.delegate_onpress WasPress;
@@ -48,7 +48,7 @@ public class Core_button : MonoBehaviour {
     }
 
     private void Start() {
-        WasStar(this.gameObject,funcs.Keys.ToList());
+        WasStart(this.gameObject,funcs.Keys.ToList());
     }
     private void OnClick() {
         WasClick(this.gameObject,funcs.Keys.ToList());

@@ -115,14 +115,14 @@ public class Core_midi : Core {
     /// Sorts the notes by start time and writes them back in place, so references to midi_list stay
     /// valid.
     /// </summary>
-    void legit() {
+    void sort_by_start_time() {
         int i = 0;
-        IEnumerable<staff> sortedmid_list = MidiGlobals.midi_list.OrderBy(
+        IEnumerable<staff> sorted_midi_list = MidiGlobals.midi_list.OrderBy(
             (staff value) => {
                 return value.start_time;
             }
             ).ToList();
-        foreach (var el in sortedmid_list) {
+        foreach (var el in sorted_midi_list) {
             MidiGlobals.midi_list[i] = el;
             i++;
         }
@@ -176,7 +176,7 @@ public class Core_midi : Core {
         }
         // Sorting is needed because entries are added in note-on order per match, and channels or
         // overlapping notes may interleave.
-        legit();
+        sort_by_start_time();
     }
 
     private void Awake() {

@@ -161,19 +161,19 @@ public class PerformanceRecorder : Core {
 		
 		if(PrefabPathVisual != null)
 		{
-			GameObject temp = Instantiate(PrefabPathVisual) as GameObject;
-			temp.gameObject.transform.parent = PathWidget.transform;
-			temp.transform.localScale= new Vector3(1f,1f,1f);
-			temp.transform.position = PathWidget.transform.position;
-			temp.GetComponent<UITexture>().width = PathWidget.GetComponent<UIWidget>().width;
-			temp.GetComponent<UITexture>().height = PathWidget.GetComponent<UIWidget>().height;
-			temp.transform.FindChild("Label").GetComponent<UILabel>().text=path+"/"+rec_name;
+			GameObject pathVisual = Instantiate(PrefabPathVisual) as GameObject;
+			pathVisual.transform.parent = PathWidget.transform;
+			pathVisual.transform.localScale= new Vector3(1f,1f,1f);
+			pathVisual.transform.position = PathWidget.transform.position;
+			pathVisual.GetComponent<UITexture>().width = PathWidget.GetComponent<UIWidget>().width;
+			pathVisual.GetComponent<UITexture>().height = PathWidget.GetComponent<UIWidget>().height;
+			pathVisual.transform.FindChild("Label").GetComponent<UILabel>().text=path+"/"+rec_name;
 			
 			if(isWithMic)
-				temp.GetComponent<destroyPathVisual>().SaveRec = MicRecButton;
+				pathVisual.GetComponent<destroyPathVisual>().SaveRec = MicRecButton;
 			else if(isOnlyRec)
-				temp.GetComponent<destroyPathVisual>().SaveRec = RecButton;
-			temp.GetComponent<destroyPathVisual>().Associate(temp.GetComponent<destroyPathVisual>().SaveRec, "SaveRec");
+				pathVisual.GetComponent<destroyPathVisual>().SaveRec = RecButton;
+			pathVisual.GetComponent<destroyPathVisual>().Associate(pathVisual.GetComponent<destroyPathVisual>().SaveRec, "SaveRec");
 		}
 
 		
