@@ -1332,7 +1332,7 @@ public class Core_Piano : Core
                 _keys[k + i].audio.clip = Resources.Load("piano/" + preset + "/" + notes[k] + j, typeof(AudioClip)) as AudioClip;
             }
 
-            i = i + 12;
+            i = i + notes.Length;
         }
     }
 

@@ -150,13 +150,10 @@ public class PerformanceRecorder : Core {
 		// The counter starts at 1: the first save is performance_record_1 and leaves 2 stored.
 		int rec_number = PlayerPrefs.GetInt("rec_number",1);
 		string rec_name="performance_record_"+rec_number;
-		PlayerPrefs.SetInt("rec_number", rec_number+=1);
+		PlayerPrefs.SetInt("rec_number", rec_number+1);
 		string path = _forRec.path;
 		SavWav.Save(path, rec_name, recordClip);
 		
-		recordClip = null;
-		MicClip = null;
-		Mixing = null;
 
 		
 		if(PrefabPathVisual != null)

@@ -56,7 +56,7 @@ public class PlayDestroyRealTime : MonoBehaviour {
 			_time+=Time.deltaTime;
 		
 			
-		 	audio.volume = 1f*Mathf.Lerp(1f,0f,_time/2f);
+		 	audio.volume = Mathf.Lerp(1f,0f,_time/2f);
 
 		}
 		
