@@ -422,7 +422,7 @@ public class Core_Piano : Core
                 WorkWithCurrentItem(obj);
                 break;
             case "ToPlayer":
-                if ((CurrentFunctional != "player"))
+                if (CurrentFunctional != "player")
                 {
                     SetFunctionality("player");
 
@@ -430,7 +430,7 @@ public class Core_Piano : Core
                 }
                 break;
             case "ToLearning":
-                if ((CurrentFunctional != "learning"))
+                if (CurrentFunctional != "learning")
                 {
                     SetFunctionality("learning");
 
@@ -438,7 +438,7 @@ public class Core_Piano : Core
                 }
                 break;
             case "ToAccord":
-                if ((CurrentFunctional != "accord"))
+                if (CurrentFunctional != "accord")
                 {
                     SetFunctionality("accord");
 
